@@ -1,0 +1,23 @@
+using System;
+
+namespace AlleRel.Common.Eargs
+{
+    /// <summary>
+    /// Neither args class carries data. Raising the event is the whole signal.
+    /// </summary>
+    public class EarsDatabaseUpdate
+        : EventArgs
+    {
+        
+        public EarsDatabaseUpdate()
+        { }
+    }
+
+    // 时钟事件触发参数
+    public class EargsTimeTick
+        :EventArgs
+    {
+        public EargsTimeTick()
+    	{}
+    }
+}
