@@ -14,5 +14,10 @@ namespace AlleRel.Common.Threads
         ///<returns> 2 已取消服务任务</returns>
         ///<returns> 3 异常引起的失败！</returns>
         int Execute(IServiceTask task);
+
+        /// <summary>
+        /// 按名称查找执行中的任务，没有时返回 null
+        /// </summary>
+        IServiceTask GetTaskByName(string taskName);
     }
 }

@@ -1,0 +1,9 @@
+using System;
+
+namespace AlleRel.HttpClient
+{
+    // 文件下载进度事件参数
+    public class DownloadEventArgs : EventArgs
+    {
+    }
+}
