@@ -235,7 +235,7 @@ namespace AlleRel.Bussiness
                     if (hasTaskTodo)
                     {
                         hasTaskTodo = false;
-                        if (autoUploadPic && RenbeviaParams.Instance.isLoginedIn)
+                        if (autoUploadPic && RenbeviaParams.Instance.IsLogined)
                         {
                             HandleUploadImgThread();
                         }
