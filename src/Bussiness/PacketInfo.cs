@@ -57,6 +57,7 @@ namespace AlleRel.Bussiness
         {
 
             MessageProSerialPort.Instance.OnMessageEvent += OnScaleMessage;   
+            MessageProClient.Instance.OnMessageEvent += OnCameraMessage;
         }
 
         /// <summary>
@@ -161,6 +162,7 @@ namespace AlleRel.Bussiness
                 Logger.LogDebug("sendBarCode", strBarCodeAndWeight);
 
                 MessageProClient.Instance.SendContent(bytesBarCodeAndWeight);
+                RenbeviaParams.Instance.dtLastScanTime = DateTime.Now;
                 // Runs after the send, so the reference parcel is still reported to the server. A
                 // zero or negative weight skips the drift check. Any failure in this method,
                 // including a non-numeric weight, is caught and dropped without logging.
@@ -456,6 +458,7 @@ namespace AlleRel.Bussiness
         {
             // Undoes one Init subscription.
             MessageProSerialPort.Instance.OnMessageEvent -= OnScaleMessage;
+            MessageProClient.Instance.OnMessageEvent -= OnCameraMessage;
         }
 
 

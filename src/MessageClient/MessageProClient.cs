@@ -1,0 +1,107 @@
+using System;
+using System.Configuration;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using AlleRel.Common;
+using AlleRel.Common.Config;
+using AlleRel.Common.Log;
+using AlleRel.MessageEargs;
+
+namespace AlleRel.MessageClient
+{
+    /// <summary>
+    /// 分拣服务器 TCP 通道。帧格式与 PacketInfo 相同：4 字节大端的字符数，后跟 UTF-8 正文
+    /// </summary>
+    public class MessageProClient : ICloseInstance
+    {
+        private static MessageProClient instance;
+        public static MessageProClient Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = new MessageProClient();
+                }
+                return instance;
+            }
+        }
+
+        public event EventHandler<EargsMessageReceives> OnMessageEvent;
+
+        private TcpClient tcpClient;
+        private NetworkStream stream;
+
+        private MessageProClient()
+        {
+        }
+
+        public void Start()
+        {
+            ConfigSectionFrameClient config = (ConfigSectionFrameClient)ConfigurationManager.GetSection("FrameClients");
+            ConfigElementFrameClient frameClient = config.FrameClients.Cast<ConfigElementFrameClient>().First();
+
+            TcpClient client = new TcpClient();
+            client.Connect(frameClient.IP, int.Parse(frameClient.Port));
+            tcpClient = client;
+            stream = client.GetStream();
+
+            Thread readThread = new Thread(() => ReadLoop(client));
+            readThread.IsBackground = true;
+            readThread.Start();
+        }
+
+        public void SendContent(byte[] content)
+        {
+            NetworkStream current = stream;
+            if (current == null)
+            {
+                throw new InvalidOperationException("MessageProClient is not connected");
+            }
+            lock (current)
+            {
+                current.Write(content, 0, content.Length);
+            }
+        }
+
+        private void ReadLoop(TcpClient client)
+        {
+            try
+            {
+                BinaryReader reader = new BinaryReader(client.GetStream(), Encoding.UTF8);
+                while (true)
+                {
+                    int length = IPAddress.NetworkToHostOrder(reader.ReadInt32());
+                    char[] body = reader.ReadChars(length);
+                    if (body.Length < length)
+                    {
+                        throw new EndOfStreamException("server closed the connection");
+                    }
+                    EventHandlerTrigger.TriggerEvent(OnMessageEvent, this, new EargsMessageReceives(new string(body)));
+                }
+            }
+            catch (Exception ex)
+            {
+                if (client == tcpClient)
+                {
+                    Logger.LogError("MessageProClient.ReadLoop", "【MessageProClient】：connection lost : " + ex.Message);
+                }
+            }
+        }
+
+        public void Close()
+        {
+            TcpClient client = tcpClient;
+            tcpClient = null;
+            stream = null;
+            if (client != null)
+            {
+                client.Close();
+            }
+        }
+    }
+}
