@@ -34,7 +34,6 @@ namespace AlleRel.MessageClient
         public event EventHandler<EargsMessageReceives> OnMessageEvent;
 
         private TcpClient tcpClient;
-        private NetworkStream stream;
 
         private MessageProClient()
         {
@@ -48,7 +47,6 @@ namespace AlleRel.MessageClient
             TcpClient client = new TcpClient();
             client.Connect(frameClient.IP, int.Parse(frameClient.Port));
             tcpClient = client;
-            stream = client.GetStream();
 
             Thread readThread = new Thread(() => ReadLoop(client));
             readThread.IsBackground = true;
@@ -57,11 +55,12 @@ namespace AlleRel.MessageClient
 
         public void SendContent(byte[] content)
         {
-            NetworkStream current = stream;
-            if (current == null)
+            TcpClient client = tcpClient;
+            if (client == null)
             {
                 throw new InvalidOperationException("MessageProClient is not connected");
             }
+            NetworkStream current = client.GetStream();
             lock (current)
             {
                 current.Write(content, 0, content.Length);
@@ -97,7 +96,6 @@ namespace AlleRel.MessageClient
         {
             TcpClient client = tcpClient;
             tcpClient = null;
-            stream = null;
             if (client != null)
             {
                 client.Close();
