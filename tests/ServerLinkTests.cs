@@ -27,10 +27,10 @@ namespace AlleRel.Tests
                 using (TcpClient server = StartLink(listener))
                 {
                     PacketInfo.Instance.Init();
-                    SendFrame(server.GetStream(), @"A123-C:\pic\1.jpg");
-                    Wait.Until(() => PacketInfo.Instance.PicPath == @"C:\pic\1.jpg");
+                    SendFrame(server.GetStream(), @"A123-C:\图片\1.jpg");
+                    Wait.Until(() => PacketInfo.Instance.PicPath == @"C:\图片\1.jpg");
                     Assert.Equal("A123", PacketInfo.Instance.Barcode);
-                    Assert.Equal(@"C:\pic\1.jpg", PacketInfo.Instance.PicPath);
+                    Assert.Equal(@"C:\图片\1.jpg", PacketInfo.Instance.PicPath);
 
                     SendFrame(server.GetStream(), "A124");
                     Wait.Until(() => PacketInfo.Instance.Barcode == "none");
@@ -55,7 +55,7 @@ namespace AlleRel.Tests
             {
                 using (TcpClient server = StartLink(listener))
                 {
-                    PacketInfo.Instance.sendUserPwd("u1", "p\"w");
+                    PacketInfo.Instance.sendUserPwd("张三", "p\"w");
                     MessageProClient.Instance.Close();
 
                     server.ReceiveTimeout = 5000;
@@ -65,10 +65,10 @@ namespace AlleRel.Tests
                     int length = (frame[0] << 24) | (frame[1] << 16) | (frame[2] << 8) | frame[3];
                     string json = Encoding.UTF8.GetString(frame, 4, frame.Length - 4);
 
-                    Assert.Equal(json.Length, length);
+                    Assert.Equal(frame.Length - 4, length);
                     JObject login = JObject.Parse(json);
                     Assert.Equal("Login", (string)login["ServiceName"]);
-                    Assert.Equal("u1", (string)login["UserName"]);
+                    Assert.Equal("张三", (string)login["UserName"]);
                     Assert.Equal("p\"w", (string)login["PassWord"]);
                     Assert.Equal("7", (string)login["platID"]);
                 }
@@ -94,7 +94,7 @@ namespace AlleRel.Tests
         private static void SendFrame(Stream stream, string body)
         {
             byte[] bytes = Encoding.UTF8.GetBytes(body);
-            byte[] header = { 0, 0, (byte)(body.Length >> 8), (byte)body.Length };
+            byte[] header = { 0, 0, (byte)(bytes.Length >> 8), (byte)bytes.Length };
             stream.Write(header, 0, 4);
             stream.Write(bytes, 0, bytes.Length);
         }

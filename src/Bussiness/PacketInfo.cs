@@ -150,9 +150,9 @@ namespace AlleRel.Bussiness
                 string strBarCodeAndWeight = "{\"ServiceName\":\"PlatScanned\",\"platId\":\"" + JsonEscape(platId) + "\",\"barcode\":\"" + JsonEscape(barcode) + "\",\"weight\":\"" + JsonEscape(weight) + "\",\"workerNumber\":\"" + JsonEscape(strLoginEmpCode) + "\"}";
 
 
-                // The header is a 4-byte big-endian count of the JSON string's characters,
-                // followed by the UTF-8 body.
-                int jsonBodyLength = strBarCodeAndWeight.Length;
+                // The header is a 4-byte big-endian count of the UTF-8 body's bytes, followed by
+                // the UTF-8 body.
+                int jsonBodyLength = System.Text.Encoding.UTF8.GetByteCount(strBarCodeAndWeight);
                 byte[] bytesLengthOfJson = ToBytes((uint)jsonBodyLength, 4);
 
                 byte[] bytesContent = System.Text.Encoding.UTF8.GetBytes(strBarCodeAndWeight);
@@ -193,7 +193,7 @@ namespace AlleRel.Bussiness
             string strBarCodeAndWeight = "{\"ServiceName\":\"Login\",\"UserName\":\"" + JsonEscape(userName) + "\",\"PassWord\":\"" + JsonEscape(password) + "\",\"platID\":\"" + JsonEscape(platId) + "\"}";
 
       
-            int jsonBodyLength = strBarCodeAndWeight.Length;
+            int jsonBodyLength = System.Text.Encoding.UTF8.GetByteCount(strBarCodeAndWeight);
             byte[] bytesLengthOfJson = ToBytes((uint)jsonBodyLength, 4);
 
             byte[] bytesContent = System.Text.Encoding.UTF8.GetBytes(strBarCodeAndWeight);

@@ -14,7 +14,7 @@ using AlleRel.MessageEargs;
 namespace AlleRel.MessageClient
 {
     /// <summary>
-    /// 分拣服务器 TCP 通道。帧格式与 PacketInfo 相同：4 字节大端的字符数，后跟 UTF-8 正文
+    /// 分拣服务器 TCP 通道。帧格式与 PacketInfo 相同：4 字节大端的 UTF-8 正文字节数，后跟正文
     /// </summary>
     public class MessageProClient : ICloseInstance
     {
@@ -75,12 +75,12 @@ namespace AlleRel.MessageClient
                 while (true)
                 {
                     int length = IPAddress.NetworkToHostOrder(reader.ReadInt32());
-                    char[] body = reader.ReadChars(length);
+                    byte[] body = reader.ReadBytes(length);
                     if (body.Length < length)
                     {
                         throw new EndOfStreamException("server closed the connection");
                     }
-                    EventHandlerTrigger.TriggerEvent(OnMessageEvent, this, new EargsMessageReceives(new string(body)));
+                    EventHandlerTrigger.TriggerEvent(OnMessageEvent, this, new EargsMessageReceives(Encoding.UTF8.GetString(body)));
                 }
             }
             catch (Exception ex)

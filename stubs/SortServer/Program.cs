@@ -40,9 +40,10 @@ namespace AlleRel.Stubs
                     Console.WriteLine("no station connected");
                     continue;
                 }
-                // Same layout as the station's: 4-byte big-endian count of characters, UTF-8 body
-                byte[] header = BitConverter.GetBytes(IPAddress.HostToNetworkOrder(line.Length));
-                current.Write(header.Concat(Encoding.UTF8.GetBytes(line)).ToArray());
+                // Same layout as the station's: 4-byte big-endian count of the body's bytes, UTF-8 body
+                byte[] body = Encoding.UTF8.GetBytes(line);
+                byte[] header = BitConverter.GetBytes(IPAddress.HostToNetworkOrder(body.Length));
+                current.Write(header.Concat(body).ToArray());
             }
         }
 
@@ -65,7 +66,7 @@ namespace AlleRel.Stubs
                 while (true)
                 {
                     int length = IPAddress.NetworkToHostOrder(reader.ReadInt32());
-                    Console.WriteLine("[" + length + "] " + new string(reader.ReadChars(length)));
+                    Console.WriteLine("[" + length + "] " + Encoding.UTF8.GetString(reader.ReadBytes(length)));
                 }
             }
             catch (Exception ex)
