@@ -165,7 +165,7 @@ namespace AlleRel.Bussiness
                 RenbeviaParams.Instance.dtLastScanTime = DateTime.Now;
                 // Runs after the send, so the reference parcel is still reported to the server. A
                 // zero or negative weight skips the drift check. Any failure in this method,
-                // including a non-numeric weight, is caught and dropped without logging.
+                // including a non-numeric weight, is caught and logged.
                 if (barcode == RenbeviaParams.Instance.stoStandWayBill)
                 {
                     double itemWeight = Convert.ToDouble(weight);
@@ -179,7 +179,9 @@ namespace AlleRel.Bussiness
                 }
             }
             catch (Exception ex)
-            { }
+            {
+                Logger.LogError(@"sendBarCode", "【PacketInfo】：Catch an exception : " + ex.Message);
+            }
         }
 
 
