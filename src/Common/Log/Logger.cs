@@ -169,13 +169,11 @@ namespace AlleRel.Common.Log
                 // out of the line.
                 if (DataValid.IsNull(methodName))
                 {
-                    // "hh" is the 12-hour clock with no AM/PM marker, so 13:05 and 01:05 print the
-                    // same.
-                    resultStr = "[" + dtNow.ToString("yyyy-MM-dd hh:mm:ss fff") + "] " + message + "【线程:" + threadId + "】";
+                    resultStr = "[" + dtNow.ToString("yyyy-MM-dd HH:mm:ss fff") + "] " + message + "【线程:" + threadId + "】";
                 }
                 else
                 {
-                    resultStr = "[" + dtNow.ToString("yyyy-MM-dd hh:mm:ss fff") + "] " + message + "【方法:" + methodName + "】【线程:" + threadId + "】";
+                    resultStr = "[" + dtNow.ToString("yyyy-MM-dd HH:mm:ss fff") + "] " + message + "【方法:" + methodName + "】【线程:" + threadId + "】";
                 }
             }
             catch (Exception ex)
