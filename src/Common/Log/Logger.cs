@@ -67,11 +67,9 @@ namespace AlleRel.Common.Log
 
         public void ShutDown()
         {
-            // The task is looked up by name, so this string must match the name DelayAsyncLogTask
-            // runs under.
-            if (ServiceManager.Instance.IsTaskRunning("DelayAsyncLogTask"))
+            if (ServiceManager.Instance.IsTaskRunning(DelayAsyncLogTask.TASK_NAME))
             {
-                IServiceTask task = ServiceManager.Instance.CurrentExecutor.GetTaskByName("DelayAsyncLogTask");
+                IServiceTask task = ServiceManager.Instance.CurrentExecutor.GetTaskByName(DelayAsyncLogTask.TASK_NAME);
                 if (task != null)
                 {
                     task.CancelTask();
