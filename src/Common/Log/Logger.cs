@@ -32,7 +32,7 @@ namespace AlleRel.Common.Log
             }
         }
 
-        // true: use l4net
+        // true: use log4net
         private static bool useLog4Net = false;
 
         private Logger()
