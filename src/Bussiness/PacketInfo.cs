@@ -192,13 +192,13 @@ namespace AlleRel.Bussiness
         public void sendUserPwd(string userName,string password)
         {
             string platId = RenbeviaParams.Instance.PlatID;
-            string strBarCodeAndWeight = "{\"ServiceName\":\"Login\",\"UserName\":\"" + JsonEscape(userName) + "\",\"PassWord\":\"" + JsonEscape(password) + "\",\"platID\":\"" + JsonEscape(platId) + "\"}";
+            string strUserPwd = "{\"ServiceName\":\"Login\",\"UserName\":\"" + JsonEscape(userName) + "\",\"PassWord\":\"" + JsonEscape(password) + "\",\"platID\":\"" + JsonEscape(platId) + "\"}";
 
       
-            int jsonBodyLength = System.Text.Encoding.UTF8.GetByteCount(strBarCodeAndWeight);
+            int jsonBodyLength = System.Text.Encoding.UTF8.GetByteCount(strUserPwd);
             byte[] bytesLengthOfJson = ToBytes((uint)jsonBodyLength, 4);
 
-            byte[] bytesContent = System.Text.Encoding.UTF8.GetBytes(strBarCodeAndWeight);
+            byte[] bytesContent = System.Text.Encoding.UTF8.GetBytes(strUserPwd);
 
             byte[] bytesUserPwd = System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Concat(bytesLengthOfJson,bytesContent));
 

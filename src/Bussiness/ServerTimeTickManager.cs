@@ -374,12 +374,12 @@ namespace AlleRel.Bussiness
                 HttpClient.HttpUtil httpUtil = new HttpClient.HttpUtil();
                 string result = httpUtil.SendPost(url, postStr);
                 string loginResult = result.Substring(6);
-                JObject objLogout = (JObject)JsonConvert.DeserializeObject(loginResult);
-                if (objLogout == null)
+                JObject objLogin = (JObject)JsonConvert.DeserializeObject(loginResult);
+                if (objLogin == null)
                     return;
 
-                JToken respCode = objLogout["respCode"];
-                JToken resMessage = objLogout["resMessage"];
+                JToken respCode = objLogin["respCode"];
+                JToken resMessage = objLogin["resMessage"];
                 if (respCode != null)
                 {
                     string respCodeStr = respCode.ToString();
@@ -407,15 +407,15 @@ namespace AlleRel.Bussiness
                     }
                 }
 
-                JToken sessionId = objLogout["sessionId"];
+                JToken sessionId = objLogin["sessionId"];
                 if (sessionId != null)
                 {
                     RenbeviaParams.Instance.SessionID = sessionId.ToString();
                     RenbeviaParams.Instance.IsLogined = true;
                 }
 
-                JToken orgType = objLogout["orgType"];
-                JToken orgAirType = objLogout["orgAirType"];
+                JToken orgType = objLogin["orgType"];
+                JToken orgAirType = objLogin["orgAirType"];
                 if (orgType.ToString() == "0")
                 {
                     RenbeviaParams.Instance.ClientProgramRole = 0;
