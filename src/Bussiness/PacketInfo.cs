@@ -63,11 +63,11 @@ namespace AlleRel.Bussiness
         /// <summary>
         /// 根据省，市，区/县名 匹配有效格口号
         /// </summary>
-        /// <param name="strProince"></param>
+        /// <param name="strProvince"></param>
         /// <param name="strCity"></param>
         /// <param name="strArea"></param>
         /// <returns></returns>
-        private int getFactSlot(string strProince, string strCity, string strArea)
+        private int getFactSlot(string strProvince, string strCity, string strArea)
         {
             // 0 means no slot. It is returned when any name is empty, whitespace or the text
             // "null", when the lookup gives 0, or on any exception, including a null argument.
@@ -75,9 +75,9 @@ namespace AlleRel.Bussiness
             {
                 int factSlot = 0;
                 // 没有该省，市，县，返回0
-                if (!strProince.Trim().Equals("") && !strProince.Trim().Equals("null") && !strCity.Trim().Equals("") && !strCity.Trim().Equals("null") && !strArea.Trim().Equals("") && !strArea.Trim().Equals("null"))
+                if (!strProvince.Trim().Equals("") && !strProvince.Trim().Equals("null") && !strCity.Trim().Equals("") && !strCity.Trim().Equals("null") && !strArea.Trim().Equals("") && !strArea.Trim().Equals("null"))
                 {
-                    factSlot = TransactionDatabase.Instance.getFactSlotAddr(strProince, strCity, strArea);
+                    factSlot = TransactionDatabase.Instance.getFactSlotAddr(strProvince, strCity, strArea);
                 }
 
                 string strPlatIdFirst="1";
@@ -170,7 +170,7 @@ namespace AlleRel.Bussiness
                 {
                     double itemWeight = Convert.ToDouble(weight);
                     if (itemWeight > 0)
-                      if (isDiffWeightOVer((float)itemWeight))
+                      if (isDiffWeightOver((float)itemWeight))
                       {
                          // MessageBox.Show blocks the calling thread until the operator closes the
                          // dialog.
@@ -445,7 +445,7 @@ namespace AlleRel.Bussiness
 
 
         //是否是数字
-        protected bool isNumberic(string message)
+        protected bool isNumeric(string message)
         {
             // .NET's \d also matches non-ASCII Unicode digits. An empty string returns false.
             Regex rex = new Regex(@"^\d+$");
@@ -469,7 +469,7 @@ namespace AlleRel.Bussiness
         /// </summary>
         /// <param name="curWeight"></param>
         /// <returns></returns>
-        public bool isDiffWeightOVer(float curWeight)
+        public bool isDiffWeightOver(float curWeight)
         {
             bool res = false;
             try

@@ -5,11 +5,11 @@ namespace AlleRel.Common.Eargs
     /// <summary>
     /// Neither args class carries data. Raising the event is the whole signal.
     /// </summary>
-    public class EarsDatabaseUpdate
+    public class EargsDatabaseUpdate
         : EventArgs
     {
         
-        public EarsDatabaseUpdate()
+        public EargsDatabaseUpdate()
         { }
     }
 
