@@ -156,7 +156,6 @@ namespace AlleRel.Bussiness
 
                         if (f is FileInfo)
                         {
-                            var fileName = f.Name;
                             var createTime = f.CreationTime;
                             var nowTime = DateTime.Now;
                             var ts = nowTime.Subtract(createTime);
@@ -379,7 +378,6 @@ namespace AlleRel.Bussiness
                     return;
 
                 JToken respCode = objLogin["respCode"];
-                JToken resMessage = objLogin["resMessage"];
                 if (respCode != null)
                 {
                     string respCodeStr = respCode.ToString();
