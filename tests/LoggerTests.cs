@@ -37,7 +37,7 @@ namespace AlleRel.Tests
                 Logger.Instance.OnLogMessageEvent -= handler;
                 Logger.Instance.ShutDown();
             }
-            Assert.True(Wait.Until(() => !ServiceManager.Instance.IsTaskRunning("DelayAsyncLogTask")));
+            Assert.True(Wait.Until(() => !ServiceManager.Instance.IsTaskRunning(DelayAsyncLogTask.TASK_NAME)));
         }
     }
 }
